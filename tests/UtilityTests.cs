@@ -1,0 +1,40 @@
+using System;
+using System.Xml.Linq;
+using WpfWebUpdaterMVVM.Model;
+using WpfWebUpdaterMVVM.Utility;
+using Xunit;
+
+namespace WebUpdaterExtensions.Tests
+{
+  public class UtilityTests
+  {
+    [Fact]
+    public void XmlReaders_ReadValuesAndFallBackToDefaults()
+    {
+      XElement element = XElement.Parse("<E Text=\" [a] \" Int=\"12\" Double=\"abc\" Bool=\"true\"><Int>x</Int><Bool></Bool></E>");
+      Assert.Equal("a", element.Attribute("Text").TrimmedValueOrDefault(" []".ToCharArray()));
+      Assert.Equal("", element.Element("Missing").ValueOrDefault());
+      Assert.Equal("", element.Attribute("Missing").ValueOrDefault());
+      Assert.Equal("then", "".IfNullOrEmpty("then"));
+      Assert.Equal(12, element.Attribute("Int").ValueInt());
+      Assert.Equal(-1, element.Attribute("Missing").ValueInt());
+      Assert.Null(element.Element("Int").ValueInt());
+      Assert.Equal(2.5, element.Attribute("Double").ValueDoublelOrDefault(2.5));
+      Assert.True(element.Attribute("Bool").ValueBoolOrDefault(false));
+      Assert.True(element.Element("Bool").ValueBoolOrDefault(true));
+      Assert.Null(" ".ToObject<DownloadInfo>());
+    }
+
+    [Fact]
+    public void VersionReaders_ParseTextAndDefaultWhenEmpty()
+    {
+      DownloadInfo info = "<DownloadInfo><RemoteLocation>a.exe</RemoteLocation><RemoteDate>2026-12-01</RemoteDate><RemoteVersion>1.0.300.0</RemoteVersion></DownloadInfo>".ToObject<DownloadInfo>();
+      Assert.Equal("a.exe", info.RemoteFilename);
+      Assert.Equal(new Version(1, 0, 300, 0), info.Version);
+      Assert.Equal(new DateTime(2026, 12, 1), info.DateTime);
+      Assert.Equal(new Version(2, 13, 5, 0), "2.13.5.0".ToVersion());
+      Assert.Equal(new Version(), new DownloadInfo().Version);
+      Assert.Equal(new DateTime(), new DownloadInfo().DateTime);
+    }
+  }
+}
