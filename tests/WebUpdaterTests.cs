@@ -38,23 +38,16 @@ namespace WebUpdaterExtensions.Tests
       Assert.False(WebUpdater.IsUpdateAvailable(settings));
     }
 
-    [Fact]
-    public async Task DownloadLatestUpdate_SavesTheNewestPackageInsideTheDestination()
+    [Theory]
+    [InlineData("1.0.150.0", "Core 300", "setup300.exe", "package Core 300")]
+    [InlineData("1.0.50.0", "Core baseline", "base.exe", "baseline package")]
+    public async Task DownloadLatestUpdate_SavesTheNewestOrBaselinePackageInsideTheDestination(string i_Version, string i_DisplayName, string i_Filename, string i_Content)
     {
-      UpdateObject folder = m_Server.Settings("1.0.150.0", "Core").RemoteUpdateFolders[0];
+      UpdateObject folder = m_Server.Settings(i_Version, "Core").RemoteUpdateFolders[0];
       DownloadInfo info = (DownloadInfo)await WebUpdater.DownloadLatestUpdate(folder);
-      Assert.Equal("Core 300", info.DisplayName);
-      Assert.Equal("package Core 300", File.ReadAllText(Path.Combine(folder.LocalDestinationPath, "setup300.exe")));
-      Assert.Equal(info.RemoteSize, new FileInfo(Path.Combine(folder.LocalDestinationPath, "setup300.exe")).Length);
-    }
-
-    [Fact]
-    public async Task DownloadLatestUpdate_TakesTheBaselineBelowItsBuild()
-    {
-      UpdateObject folder = m_Server.Settings("1.0.50.0", "Core").RemoteUpdateFolders[0];
-      DownloadInfo info = (DownloadInfo)await WebUpdater.DownloadLatestUpdate(folder);
-      Assert.Equal("Core baseline", info.DisplayName);
-      Assert.Equal("baseline package", File.ReadAllText(Path.Combine(folder.LocalDestinationPath, "base.exe")));
+      Assert.Equal(i_DisplayName, info.DisplayName);
+      Assert.Equal(i_Content, File.ReadAllText(Path.Combine(folder.LocalDestinationPath, i_Filename)));
+      Assert.Equal(i_Content.Length, info.RemoteSize);
     }
 
     [Theory]
