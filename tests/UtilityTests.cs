@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Xml.Linq;
 using WpfWebUpdaterMVVM.Model;
 using WpfWebUpdaterMVVM.Utility;
@@ -35,6 +36,38 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal(new Version(2, 13, 5, 0), "2.13.5.0".ToVersion());
       Assert.Equal(new Version(), new DownloadInfo().Version);
       Assert.Equal(new DateTime(), new DownloadInfo().DateTime);
+    }
+  
+    [Fact]
+    public void PathHelpers_JoinAndConvertSeparators()
+    {
+      Assert.Equal("a/b", MPath.PathPcToUnix(@"a\b"));
+      Assert.Equal(@"a\b", MPath.PathUnixToPc("a/b"));
+      Assert.Equal(@"C:\a\b\c", MPath.PathCombine(@"C:\a\", "b/c"));
+      Assert.Equal(@"\\server\share\f", MPath.PathCombine(@"\\server\share", "f"));
+      Assert.Equal("/tmp/x/y/z", MPath.PathCombine("/tmp/x", @"y\z", true));
+      Assert.Equal("b", MPath.PathCombine("", "b"));
+    }
+
+    [Fact]
+    public void ArgumentHelpers_SplitQuotedArgumentsAndStripThemFromAFilename()
+    {
+      Assert.Equal(new[] { "-a", "b c", "d" }, MPath.SplitArguments("-a  \"b c\" d"));
+      Assert.Equal(@"C:\app\setup.exe", MPath.FileStripArguments(@"C:\app\setup.exe /silent"));
+      Assert.Equal(@"C:\Program Files\app.exe", MPath.FileStripArguments(@"C:\Program Files\app.exe"));
+    }
+
+    [Fact]
+    public void DirectoryHelpers_CreateAndSetAttributesRecursively()
+    {
+      string root = Path.Combine(Path.GetTempPath(), "mpath-" + Guid.NewGuid().ToString("N"));
+      MPath.CreateDirRecursive(Path.Combine(root, "a", "b"), "\\");
+      File.WriteAllText(Path.Combine(root, "a", "b", "f.txt"), "x");
+      Assert.True(MPath.SetAttributesRecursive(root, "*.*", FileAttributes.ReadOnly));
+      Assert.True(File.GetAttributes(Path.Combine(root, "a", "b", "f.txt")).HasFlag(FileAttributes.ReadOnly));
+      Assert.True(MPath.SetAttributesRecursive(root, "*.*", FileAttributes.Normal));
+      Assert.False(File.GetAttributes(Path.Combine(root, "a", "b", "f.txt")).HasFlag(FileAttributes.ReadOnly));
+      Directory.Delete(root, true);
     }
   }
 }

@@ -38,6 +38,16 @@ namespace WebUpdaterExtensions.Tests
       Assert.False(WebUpdater.IsUpdateAvailable(settings));
     }
 
+    [Fact]
+    public void GetDownloadInfo_WalksDownTheFoldersToTheFirstUpdate()
+    {
+      DownloadInfo info = WebUpdater.GetDownloadInfo(m_Server.Settings("1.0.150.0", "Extra", "Core"));
+      Assert.Equal("Core 300", info.DisplayName);
+      Assert.Equal(new System.Version(1, 0, 300, 0), info.Version);
+      Assert.Equal("package Core 300".Length, info.RemoteSize);
+      Assert.Null(WebUpdater.GetDownloadInfo(m_Server.Settings("1.0.300.0", "Extra", "Core")));
+    }
+
     [Theory]
     [InlineData("1.0.150.0", "Core 300", "setup300.exe", "package Core 300")]
     [InlineData("1.0.50.0", "Core baseline", "base.exe", "baseline package")]
@@ -64,6 +74,17 @@ namespace WebUpdaterExtensions.Tests
       UpdateObject folder = m_Server.Settings("1.0.150.0", "Evil").RemoteUpdateFolders[0];
       await Assert.ThrowsAsync<InvalidDataException>(() => Task.Run(() => WebUpdater.DownloadLatestUpdate(folder)));
       Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(folder.LocalDestinationPath), "setup300.exe")));
+    }
+  
+    [Fact]
+    public async Task DownloadUpdate_SavesTheChosenPackageInsideTheDestination()
+    {
+      UpdateObject folder = m_Server.Settings("1.0.150.0", "Core").RemoteUpdateFolders[0];
+      DownloadInfo chosen = new DownloadInfo { RemoteFilename = "setup200.exe", LocalFilename = "setup200.exe" };
+      Assert.Same(chosen, await WebUpdater.DownloadUpdate(folder, chosen));
+      Assert.Equal("package Core 200", File.ReadAllText(Path.Combine(folder.LocalDestinationPath, "setup200.exe")));
+      Assert.Equal("package Core 200".Length, chosen.RemoteSize);
+      Assert.Null(WebUpdater.DownloadUpdate(folder));
     }
   }
 }

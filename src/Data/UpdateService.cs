@@ -57,7 +57,7 @@ namespace WpfWebUpdaterMVVM.Data
             {
                 MPath.CreateDirRecursive(i_UpdateObject.LocalDestinationPath, "\\");
                 MPath.SetAttributesRecursive(Path.GetDirectoryName(i_UpdateObject.LocalDestinationPath), "*.*", FileAttributes.Normal);
-                var localFullFilename = i_UpdateObject.LocalDestinationPath + RelativeFileName(downloadInfo.LocalFilename);
+                var localFullFilename = i_UpdateObject.LocalDestinationPath + "\\" + RelativeFileName(downloadInfo.LocalFilename);
                 var remoteFullFilename = i_UpdateObject.Name + "/" + downloadInfo.RemoteFilename;
                 var remoteLength = UpdateHttpService.GetFileSize(i_UpdateObject.Settings, remoteFullFilename);
                 downloadInfo.RemoteSize = remoteLength;

@@ -149,8 +149,8 @@ namespace WpfWebUpdaterMVVM.Model
       //add in the created on version
       foreach (UpdateObject updateObject in RemoteUpdateFolders)
       {
-        properties.Add("Name", updateObject.Name);
-        properties.Add("CurrentVersion", updateObject.CurrentVersion.ToString());
+        properties["Name"] = updateObject.Name;
+        properties["CurrentVersion"] = updateObject.CurrentVersion.ToString();
       }
 
       return properties;

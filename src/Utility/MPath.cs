@@ -37,10 +37,10 @@ namespace WpfWebUpdaterMVVM.Utility
       {
         left = PathUnixToPc(i_Path1);
         right = PathUnixToPc(i_Path2);
-        sep = "\\\\";
+        sep = "\\";
       }
 
-      left = left.TrimStart("/\\\\".ToCharArray());
+      left = left.TrimEnd("/\\\\".ToCharArray());
       right = right.TrimStart("/\\\\".ToCharArray());
 
       return string.Format("{0}{2}{1}", left, right, sep);
@@ -48,12 +48,12 @@ namespace WpfWebUpdaterMVVM.Utility
 
     public static string PathPcToUnix(string i_Path)
     {
-      return i_Path.Replace("\\\\", "/");
+      return i_Path.Replace("\\", "/");
     }
 
     public static string PathUnixToPc(string i_Path)
     {
-      return i_Path.Replace("/", "\\\\");
+      return i_Path.Replace("/", "\\");
     }
 
     public static void AddDirectorySecurity(string i_FileName, string i_Account, FileSystemRights i_Rights, AccessControlType i_ControlType)

@@ -30,7 +30,11 @@ namespace WebUpdaterExtensions
             foreach (var updateFolder in i_CoreSettings.RemoteUpdateFolders)
             {
                 updateFolder.Settings = i_CoreSettings;
-                return UpdateService.GetDownloadInfo(updateFolder);
+                var downloadInfo = UpdateService.GetDownloadInfo(updateFolder);
+                if (downloadInfo != null)
+                {
+                    return downloadInfo;
+                }
             }
             return null;
         }
