@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Threading;
 using WpfWebUpdaterMVVM.Model;
 using Xunit;
 
@@ -31,6 +32,42 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal("Blue", properties["Theme"]);
       Assert.Equal("Core", properties["Name"]);
       Assert.Equal("1.0.150.0", properties["CurrentVersion"]);
+    }
+  
+    private class Person : ModelBase
+    {
+      public string Name { get { return Get(() => Name); } }
+
+      public bool Rename(string i_Name)
+      {
+        return Set(() => Name, i_Name);
+      }
+    }
+
+    [Fact]
+    public void Set_PostsPropertyChangedOnTheDispatcherOnlyForANewValue()
+    {
+      Person person = new Person();
+      List<string> changed = new List<string>();
+      person.PropertyChanged += (i_Sender, i_E) => changed.Add(i_E.PropertyName);
+      Assert.True(person.Rename("a"));
+      Assert.Empty(changed);
+      RunDispatcher();
+      Assert.Equal(new[] { "Name" }, changed);
+
+      Assert.False(person.Rename("a"));
+      person.BlockNotifyOnChange = true;
+      Assert.True(person.Rename("b"));
+      RunDispatcher();
+      Assert.Equal("b", person.Name);
+      Assert.Equal(new[] { "Name" }, changed);
+    }
+
+    private static void RunDispatcher()
+    {
+      DispatcherFrame frame = new DispatcherFrame();
+      Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+      Dispatcher.PushFrame(frame);
     }
   }
 }

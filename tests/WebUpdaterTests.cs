@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Threading.Tasks;
+using System.Xml.Serialization;
 using WpfWebUpdaterMVVM.Model;
 using Xunit;
 
@@ -43,7 +45,7 @@ namespace WebUpdaterExtensions.Tests
     {
       DownloadInfo info = WebUpdater.GetDownloadInfo(m_Server.Settings("1.0.150.0", "Extra", "Core"));
       Assert.Equal("Core 300", info.DisplayName);
-      Assert.Equal(new System.Version(1, 0, 300, 0), info.Version);
+      Assert.Equal(new Version(1, 0, 300, 0), info.Version);
       Assert.Equal("package Core 300".Length, info.RemoteSize);
       Assert.Null(WebUpdater.GetDownloadInfo(m_Server.Settings("1.0.300.0", "Extra", "Core")));
     }
@@ -85,6 +87,22 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal("package Core 200", File.ReadAllText(Path.Combine(folder.LocalDestinationPath, "setup200.exe")));
       Assert.Equal("package Core 200".Length, chosen.RemoteSize);
       Assert.Null(WebUpdater.DownloadUpdate(folder));
+    }
+
+    [Fact]
+    public void SpawnUpdaterHost_WritesTheSettingsAndStartsTheHost()
+    {
+      SerializableSettings settings = new SerializableSettings { Server = "http://localhost", UpdateFolderName = "Core", UpdateFolderCurrentVersion = "1.0.150.0", WebUpdaterHostFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WebUpdaterHost.exe") };
+      WebUpdater.SpawnUpdaterHost(settings);
+      using (StreamReader reader = new StreamReader(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DalbeTor", "Updates", "settings.xml")))
+      {
+        SerializableSettings written = (SerializableSettings)new XmlSerializer(typeof(SerializableSettings)).Deserialize(reader);
+        Assert.Equal("Core", written.UpdateFolderName);
+        Assert.Equal(settings.WebUpdaterHostFilename, written.WebUpdaterHostFilename);
+      }
+
+      settings.WebUpdaterHostFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Missing.exe");
+      Assert.Throws<FileNotFoundException>(() => WebUpdater.SpawnUpdaterHost(settings));
     }
   }
 }

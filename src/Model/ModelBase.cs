@@ -93,7 +93,7 @@ namespace WpfWebUpdaterMVVM.Model {
             if (!BlockNotifyOnChange) {
                 // Queued at Loaded priority on the current thread's dispatcher, so the event fires
                 // asynchronously rather than before Set returns.
-                Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => PropertyChanged(this, new PropertyChangedEventArgs(i_propertyName))), DispatcherPriority.Loaded);
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => PropertyChanged(this, new PropertyChangedEventArgs(i_propertyName))));
             }
         }
 

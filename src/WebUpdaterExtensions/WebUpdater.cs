@@ -83,7 +83,7 @@ namespace WebUpdaterExtensions
                 {
                     StartInfo =
                     {
-                        FileName = "\"" + i_Settings.WebUpdaterHostFilename + "\"",
+                        FileName = i_Settings.WebUpdaterHostFilename,
                         Arguments = "\"" + settingsFilename + "\""
                     }
                 };
