@@ -1,5 +1,3 @@
-using System;
-using System.ComponentModel;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
@@ -29,7 +27,7 @@ namespace WebUpdaterExtensions.Tests
       Assert.True(UpdateHttpService.RemoteFileExist(m_Settings, "Core/setup200.exe"));
       Assert.Equal("user", ((NetworkCredential)UpdateHttpService.CreateWebClient(m_Settings).Credentials).UserName);
 
-      string local = Path.Combine(m_Server.NewLocalPath() + "-http");
+      string local = m_Server.NewLocalPath();
       Directory.CreateDirectory(local);
       UpdateHttpService.DownloadFile(m_Settings, "Core/setup200.exe", Path.Combine(local, "a.exe"));
       Assert.Equal("package Core 200", File.ReadAllText(Path.Combine(local, "a.exe")));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -93,7 +94,7 @@ namespace WebUpdaterExtensions.Tests
     /// </summary>
     public CoreSettings Settings(string i_Version, params string[] i_Folders)
     {
-      CoreSettings settings = new CoreSettings { Server = Server, RemoteUpdateFolders = new System.Collections.Generic.List<UpdateObject>() };
+      CoreSettings settings = new CoreSettings { Server = Server, RemoteUpdateFolders = new List<UpdateObject>() };
       foreach (string name in i_Folders)
         settings.RemoteUpdateFolders.Add(new UpdateObject { Name = name, CurrentVersion = new Version(i_Version), Settings = settings, LocalDestinationPath = NewLocalPath() });
       return settings;
