@@ -20,7 +20,7 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal("Core", folder.Name);
       Assert.Equal(new Version(1, 0, 150, 0), folder.CurrentVersion);
     }
-  
+
     [Fact]
     public void ToApplicationInsightsProperties_KeepsTheLastOfSeveralFolders()
     {
@@ -33,7 +33,7 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal("Core", properties["Name"]);
       Assert.Equal("1.0.150.0", properties["CurrentVersion"]);
     }
-  
+
     private class Person : ModelBase
     {
       public string Name { get { return Get(() => Name); } }

@@ -37,7 +37,7 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal(new Version(), new DownloadInfo().Version);
       Assert.Equal(new DateTime(), new DownloadInfo().DateTime);
     }
-  
+
     [Fact]
     public void PathHelpers_JoinAndConvertSeparators()
     {

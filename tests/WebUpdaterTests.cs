@@ -77,7 +77,7 @@ namespace WebUpdaterExtensions.Tests
       await Assert.ThrowsAsync<InvalidDataException>(() => Task.Run(() => WebUpdater.DownloadLatestUpdate(folder)));
       Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(folder.LocalDestinationPath), "setup300.exe")));
     }
-  
+
     [Fact]
     public async Task DownloadUpdate_SavesTheChosenPackageInsideTheDestination()
     {
