@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Threading;
 using WpfWebUpdaterMVVM.Model;
 using Xunit;
@@ -19,6 +20,7 @@ namespace WebUpdaterExtensions.Tests
       UpdateObject folder = Assert.Single(settings.RemoteUpdateFolders);
       Assert.Equal("Core", folder.Name);
       Assert.Equal(new Version(1, 0, 150, 0), folder.CurrentVersion);
+      Assert.Equal(new Version(), Assert.Single(new SerializableSettings { UpdateFolderName = "Core" }.ToCoreSettings().RemoteUpdateFolders).CurrentVersion);
     }
 
     [Fact]
@@ -38,6 +40,8 @@ namespace WebUpdaterExtensions.Tests
     {
       public string Name { get { return Get(() => Name); } }
 
+      public string Nick { get { return Get<string>(); } set { Set(value); } }
+
       public bool Rename(string i_Name)
       {
         return Set(() => Name, i_Name);
@@ -56,11 +60,19 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal(new[] { "Name" }, changed);
 
       Assert.False(person.Rename("a"));
+      person.Nick = "n";
+      Thread worker = new Thread(() => person.Rename("w"));
+      worker.Start();
+      worker.Join();
+      RunDispatcher();
+      Assert.Equal("n", person.Nick);
+      Assert.Equal(new[] { "Name", "Nick", "Name" }, changed);
+
       person.BlockNotifyOnChange = true;
       Assert.True(person.Rename("b"));
       RunDispatcher();
       Assert.Equal("b", person.Name);
-      Assert.Equal(new[] { "Name" }, changed);
+      Assert.Equal(3, changed.Count);
     }
 
     private static void RunDispatcher()

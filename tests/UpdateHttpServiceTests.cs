@@ -26,6 +26,9 @@ namespace WebUpdaterExtensions.Tests
       Assert.Equal(File.GetLastWriteTimeUtc(served).ToString("R"), new UpdateHttpService().GetFileTimeStamp(m_Settings, "Core/setup200.exe").Value.ToUniversalTime().ToString("R"));
       Assert.True(UpdateHttpService.RemoteFileExist(m_Settings, "Core/setup200.exe"));
       Assert.Equal("user", ((NetworkCredential)UpdateHttpService.CreateWebClient(m_Settings).Credentials).UserName);
+      CoreSettings otherPort = new CoreSettings { Server = UpdateServer.OtherPortServer };
+      Assert.Equal(new FileInfo(Path.Combine(m_Server.Root, "other-port", "only.exe")).Length, UpdateHttpService.GetFileSize(otherPort, "only.exe"));
+      Assert.True(UpdateHttpService.RemoteFileExist(otherPort, "only.exe"));
 
       string local = m_Server.NewLocalPath();
       Directory.CreateDirectory(local);

@@ -9,12 +9,14 @@ using Xunit;
 namespace WebUpdaterExtensions.Tests
 {
   /// <summary>
-  /// Serves update folders, written to a temporary directory, on http://localhost:80/
-  /// (UpdateHttpService sends its size, exists and timestamp requests to port 80).
+  /// Serves update folders, written to a temporary directory, on http://localhost:80/, and the
+  /// folder other-port alone on http://localhost:8080/.
   /// </summary>
   public sealed class UpdateServer : IDisposable
   {
     public const string Server = "http://localhost";
+
+    public const string OtherPortServer = "http://localhost:8080";
 
     public readonly string Root = Path.Combine(Path.GetTempPath(), "webupdater-tests-" + Guid.NewGuid().ToString("N"));
 
@@ -29,8 +31,11 @@ namespace WebUpdaterExtensions.Tests
       Folder("NoBase", "", "1.0.300.0");
       Folder("Evil", "BaseLineVersion=\"100\"", "1.0.300.0");
       File.WriteAllText(Path.Combine(Root, "Evil", "Info300.xml"), Info("Evil 300", "setup300.exe", @"..\setup300.exe", "1.0.300.0"));
+      Directory.CreateDirectory(Path.Combine(Root, "other-port"));
+      File.WriteAllText(Path.Combine(Root, "other-port", "only.exe"), "served on port 8080 alone");
 
       m_Listener.Prefixes.Add("http://localhost:80/");
+      m_Listener.Prefixes.Add(OtherPortServer + "/");
       m_Listener.Start();
       new Thread(Serve) { IsBackground = true }.Start();
     }
@@ -73,7 +78,7 @@ namespace WebUpdaterExtensions.Tests
         {
           return;
         }
-        string path = Path.Combine(Root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+        string path = Path.Combine(Root, context.Request.Url.Port == 80 ? "" : "other-port", Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
         if (File.Exists(path))
         {
           byte[] bytes = File.ReadAllBytes(path);

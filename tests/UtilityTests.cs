@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
 using WpfWebUpdaterMVVM.Model;
@@ -24,6 +25,17 @@ namespace WebUpdaterExtensions.Tests
       Assert.True(element.Attribute("Bool").ValueBoolOrDefault(false));
       Assert.True(element.Element("Bool").ValueBoolOrDefault(true));
       Assert.Null(" ".ToObject<DownloadInfo>());
+
+      CultureInfo culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Assert.Equal(1.5, XElement.Parse("<E Double=\"1.5\"/>").Attribute("Double").ValueDoublelOrDefault(null));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+      }
     }
 
     [Fact]

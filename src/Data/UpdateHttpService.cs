@@ -13,7 +13,6 @@ namespace WpfWebUpdaterMVVM.Data
     {
       Uri packageUri = new Uri(i_Settings.Server + "/" + i_RemoteFilename);
       UriBuilder uBuilder = new UriBuilder(packageUri);
-      uBuilder.Port = 80;         
       HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uBuilder.Uri);
       request.Method = "GET";
       request.KeepAlive = false;
@@ -102,15 +101,18 @@ namespace WpfWebUpdaterMVVM.Data
 
     public static void DownloadFile(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_ILocalFullFilename)
     {
-      WebClient webClient = CreateWebClient(i_CoreSettings);
-      Uri address = new Uri(i_CoreSettings.Server + "/" + i_RemoteFullFilename);
-      webClient.DownloadFile(address, i_ILocalFullFilename);
+      using (WebClient webClient = CreateWebClient(i_CoreSettings))
+      {
+        Uri address = new Uri(i_CoreSettings.Server + "/" + i_RemoteFullFilename);
+        webClient.DownloadFile(address, i_ILocalFullFilename);
+      }
     }
 
     public static void DownloadFileAsync(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_ILocalFullFilename, object i_UserData, AsyncCompletedEventHandler i_CompletedCallback)
     {
       WebClient webClient = CreateWebClient(i_CoreSettings);
       webClient.DownloadFileCompleted += i_CompletedCallback;
+      webClient.DownloadFileCompleted += (i_Sender, i_E) => webClient.Dispose();
       Uri address = new Uri(i_CoreSettings.Server + "/" + i_RemoteFullFilename);
 
       webClient.DownloadFileAsync(address, i_ILocalFullFilename, i_UserData);
@@ -125,6 +127,7 @@ namespace WpfWebUpdaterMVVM.Data
 
       webClient.DownloadFileCompleted += (i_Sender, i_E) => 
       {
+        webClient.Dispose();
         if (i_E.Cancelled)
           tcs.SetCanceled();
         else if (i_E.Error != null)

@@ -1,8 +1,8 @@
 /*
  * Gives models a property store keyed by property name. Derived classes read and write through Get
  * and Set, and Set stores the value and raises PropertyChanged only when the value differs from
- * the stored one. Notifications are posted to the dispatcher of the thread that calls Set, so
- * handlers run later rather than inside the setter. BlockNotifyOnChange stops them from being
+ * the stored one. Notifications are posted to the dispatcher of the thread that created the model,
+ * so handlers run later rather than inside the setter. BlockNotifyOnChange stops them from being
  * posted.
  */
 using System;
@@ -10,11 +10,13 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 
 namespace WpfWebUpdaterMVVM.Model {
     public class ModelBase : INotifyPropertyChanged {
         ConcurrentDictionary<string, object> _container = null;
+        Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
         /// <summary>
         /// Created on first access, so a model whose properties are never set allocates no
         /// dictionary.
@@ -36,7 +38,7 @@ namespace WpfWebUpdaterMVVM.Model {
         /// A name that was never set returns default(T), such as 0 for int or null for a reference
         /// type.
         /// </summary>
-        protected T Get<T>(string i_paramName = null) {
+        protected T Get<T>([CallerMemberName] string i_paramName = null) {
             if (i_paramName != null && Container.ContainsKey(i_paramName)) {
                 return (T)Container[i_paramName];
             }
@@ -48,7 +50,7 @@ namespace WpfWebUpdaterMVVM.Model {
             return (Get<T>(PropertyName(i_expression)));
         }
 
-        protected bool Set<T>(T i_value, string i_propName = null) {
+        protected bool Set<T>(T i_value, [CallerMemberName] string i_propName = null) {
             // Swaps the arguments to reach the name-first overload.
             return (Set(i_propName, i_value));
         }
@@ -91,9 +93,9 @@ namespace WpfWebUpdaterMVVM.Model {
 
         public void RaisePropertyChanged(string i_propertyName) {
             if (!BlockNotifyOnChange) {
-                // Queued at Loaded priority on the current thread's dispatcher, so the event fires
-                // asynchronously rather than before Set returns.
-                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => PropertyChanged(this, new PropertyChangedEventArgs(i_propertyName))));
+                // Queued at Loaded priority on the dispatcher of the thread that created the model,
+                // so the event fires asynchronously rather than before Set returns.
+                _dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => PropertyChanged(this, new PropertyChangedEventArgs(i_propertyName))));
             }
         }
 

@@ -174,7 +174,7 @@ namespace WpfWebUpdaterMVVM.Model
       UpdateObject folder = new UpdateObject
       {
         Name = UpdateFolderName,
-        CurrentVersion = new System.Version(UpdateFolderCurrentVersion),
+        CurrentVersion = !string.IsNullOrEmpty(UpdateFolderCurrentVersion) ? new System.Version(UpdateFolderCurrentVersion) : new System.Version(),
       };
 
       settings.RemoteUpdateFolders = new List<UpdateObject>()

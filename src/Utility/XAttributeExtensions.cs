@@ -5,6 +5,7 @@
  * an Element or Attribute lookup directly without testing it for null.
  */
 using System;
+using System.Globalization;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -48,14 +49,14 @@ namespace WpfWebUpdaterMVVM.Utility {
 
         /// <summary>
         /// Falls back to the given default, or to 0.0 when that is null; with a null default and
-        /// the text "abc" the result is 0.0. TryParse reads the number in the current culture's
-        /// format.
+        /// the text "abc" the result is 0.0. TryParse reads the number in the invariant culture's
+        /// format, so "1.5" is one and a half on every machine.
         /// </summary>
         public static double ValueDoublelOrDefault(this XAttribute i_Attribute, double? i_Default) {
             double returnValue = i_Default ?? 0.0;
             string valueString = i_Attribute != null && !IsNullOrEmpty(i_Attribute.Value) ? i_Attribute.Value : "";
             double parsedValue;
-            if (double.TryParse(valueString, out parsedValue)) returnValue = parsedValue;
+            if (double.TryParse(valueString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedValue)) returnValue = parsedValue;
             return returnValue;
         }
 

@@ -94,6 +94,7 @@ namespace WebUpdaterExtensions
                 Task.Factory.StartNew(() =>
                 {
                     _runningProcess.WaitForExit();
+                    _runningProcess.Dispose();
                 });
             }
             else
