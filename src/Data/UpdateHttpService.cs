@@ -12,8 +12,7 @@ namespace WpfWebUpdaterMVVM.Data
     private static HttpWebRequest CreateHttpWebRequest(CoreSettings i_Settings, string i_RemoteFilename)
     {
       Uri packageUri = new Uri(i_Settings.Server + "/" + i_RemoteFilename);
-      UriBuilder uBuilder = new UriBuilder(packageUri);
-      HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uBuilder.Uri);
+      HttpWebRequest request = (HttpWebRequest)WebRequest.Create(packageUri);
       request.Method = "GET";
       request.KeepAlive = false;
       request.Timeout = 5000;
