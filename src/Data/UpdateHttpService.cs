@@ -98,28 +98,28 @@ namespace WpfWebUpdaterMVVM.Data
       return webClient;
     }
 
-    public static void DownloadFile(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_ILocalFullFilename)
+    public static void DownloadFile(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_LocalFullFilename)
     {
       using (WebClient webClient = CreateWebClient(i_CoreSettings))
       {
         Uri address = new Uri(i_CoreSettings.Server + "/" + i_RemoteFullFilename);
-        webClient.DownloadFile(address, i_ILocalFullFilename);
+        webClient.DownloadFile(address, i_LocalFullFilename);
       }
     }
 
-    public static void DownloadFileAsync(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_ILocalFullFilename, object i_UserData, AsyncCompletedEventHandler i_CompletedCallback)
+    public static void DownloadFileAsync(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_LocalFullFilename, object i_UserData, AsyncCompletedEventHandler i_CompletedCallback)
     {
       WebClient webClient = CreateWebClient(i_CoreSettings);
       webClient.DownloadFileCompleted += i_CompletedCallback;
       webClient.DownloadFileCompleted += (i_Sender, i_E) => webClient.Dispose();
       Uri address = new Uri(i_CoreSettings.Server + "/" + i_RemoteFullFilename);
 
-      webClient.DownloadFileAsync(address, i_ILocalFullFilename, i_UserData);
+      webClient.DownloadFileAsync(address, i_LocalFullFilename, i_UserData);
     }
 
     // http://stackoverflow.com/questions/1158979/asynchronous-file-download-in-c-sharp-with-visual-studio-async-ctp
 
-    public static Task<object> DownloadFileAsync(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_ILocalFullFilename, object i_UserData)
+    public static Task<object> DownloadFileAsync(CoreSettings i_CoreSettings, string i_RemoteFullFilename, string i_LocalFullFilename, object i_UserData)
     {
       WebClient webClient = CreateWebClient(i_CoreSettings);
       TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
@@ -137,7 +137,7 @@ namespace WpfWebUpdaterMVVM.Data
 
       Uri address = new Uri(i_CoreSettings.Server + "/" + i_RemoteFullFilename);
 
-      webClient.DownloadFileAsync(address, i_ILocalFullFilename, i_UserData);
+      webClient.DownloadFileAsync(address, i_LocalFullFilename, i_UserData);
 
       return tcs.Task;
     }
