@@ -79,7 +79,7 @@ namespace WebUpdaterExtensions
             foundOtherUpdater = Process.GetProcessesByName("WebUpdaterHost");
             if (foundOtherUpdater.Length == 0)
             {
-                Process _runningProcess = new Process
+                Process runningProcess = new Process
                 {
                     StartInfo =
                     {
@@ -89,12 +89,12 @@ namespace WebUpdaterExtensions
                 };
 
                 // run your applicaiton
-                _runningProcess.Start();
+                runningProcess.Start();
 
                 Task.Factory.StartNew(() =>
                 {
-                    _runningProcess.WaitForExit();
-                    _runningProcess.Dispose();
+                    runningProcess.WaitForExit();
+                    runningProcess.Dispose();
                 });
             }
             else
