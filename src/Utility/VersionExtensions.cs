@@ -10,11 +10,10 @@ namespace WpfWebUpdaterMVVM.Utility
 		/// <summary>
 		/// Converts the version.
 		/// </summary>
-		/// <param name="i_Left">The version string.</param>
-		public static Version ToVersion(this string i_Left)
+		/// <param name="i_Version">The version string.</param>
+		public static Version ToVersion(this string i_Version)
 		{
-			Version localVersion = new Version(i_Left);
-			return localVersion;
+			return new Version(i_Version);
 		}
 	}
 }
