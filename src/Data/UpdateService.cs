@@ -16,9 +16,8 @@ namespace WpfWebUpdaterMVVM.Data
             MPath.CreateDirRecursive(i_UpdateObject.LocalDestinationPath, "\\");
             MPath.SetAttributesRecursive(Path.GetDirectoryName(i_UpdateObject.LocalDestinationPath), "*.*", FileAttributes.Normal);
             UpdateHttpService.DownloadFile(i_UpdateObject.Settings, i_UpdateObject.RemoteFullFilename, i_UpdateObject.LocalFullFilename);
-            var localFullFilename = i_UpdateObject.LocalFullFilename;
             XDocument doc;
-            using (var reader = XmlReader.Create(localFullFilename, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
+            using (var reader = XmlReader.Create(i_UpdateObject.LocalFullFilename, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
                 doc = XDocument.Load(reader);
 
             if (doc.Descendants("Updates").Any() == false)
@@ -59,8 +58,7 @@ namespace WpfWebUpdaterMVVM.Data
                 MPath.SetAttributesRecursive(Path.GetDirectoryName(i_UpdateObject.LocalDestinationPath), "*.*", FileAttributes.Normal);
                 var localFullFilename = i_UpdateObject.LocalDestinationPath + "\\" + RelativeFileName(downloadInfo.LocalFilename);
                 var remoteFullFilename = i_UpdateObject.Name + "/" + downloadInfo.RemoteFilename;
-                var remoteLength = UpdateHttpService.GetFileSize(i_UpdateObject.Settings, remoteFullFilename);
-                downloadInfo.RemoteSize = remoteLength;
+                downloadInfo.RemoteSize = UpdateHttpService.GetFileSize(i_UpdateObject.Settings, remoteFullFilename);
                 return UpdateHttpService.DownloadFileAsync(i_UpdateObject.Settings, remoteFullFilename, localFullFilename, downloadInfo);
             }
             return null;
@@ -76,8 +74,7 @@ namespace WpfWebUpdaterMVVM.Data
                 MPath.SetAttributesRecursive(Path.GetDirectoryName(i_UpdateObject.LocalDestinationPath), "*.*", FileAttributes.Normal);
                 var localFullFilename = i_UpdateObject.LocalDestinationPath + "\\" + RelativeFileName(downloadInfo.LocalFilename);
                 var remoteFullFilename = i_UpdateObject.Name + "/" + downloadInfo.RemoteFilename;
-                var remoteLength = UpdateHttpService.GetFileSize(i_UpdateObject.Settings, remoteFullFilename);
-                downloadInfo.RemoteSize = remoteLength;
+                downloadInfo.RemoteSize = UpdateHttpService.GetFileSize(i_UpdateObject.Settings, remoteFullFilename);
                 return UpdateHttpService.DownloadFileAsync(i_UpdateObject.Settings, remoteFullFilename, localFullFilename, downloadInfo);
             }
             return null;
@@ -103,9 +100,8 @@ namespace WpfWebUpdaterMVVM.Data
             MPath.SetAttributesRecursive(Path.GetDirectoryName(i_UpdateObject.LocalDestinationPath), "*.*", FileAttributes.Normal);
             UpdateHttpService.DownloadFile(i_UpdateObject.Settings, i_UpdateObject.RemoteFullFilename, i_UpdateObject.LocalFullFilename);
 
-            var localFullFilename = i_UpdateObject.LocalFullFilename;
             XDocument doc;
-            using (var reader = XmlReader.Create(localFullFilename, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
+            using (var reader = XmlReader.Create(i_UpdateObject.LocalFullFilename, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
                 doc = XDocument.Load(reader);
 
             if (doc.Descendants("Updates").Any() == false)
