@@ -8,7 +8,7 @@ using Xunit;
 namespace WebUpdaterExtensions.Tests
 {
   /// <summary>
-  /// The update jobs, through WebUpdater, against the folders that UpdateServer serves.
+  /// The update calls of WebUpdater, against the folders that UpdateServer serves.
   /// </summary>
   [Collection("server")]
   public class WebUpdaterTests
